@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityScript.Lang;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Homing missile that stays inert for one second, then locks onto a random pirate near the player
+/// and dies on contact.
+/// </summary>
+[Serializable]
+public class MissileAI : MonoBehaviour
+{
+	public GameObject playership;
+
+	public ShipControl shipScript;
+
+	public GameObject target;
+
+	public Quaternion targetDirection;
+
+	public ParticleSystem exhaustEmitter;
+
+	public GameObject deathExplosion;
+
+	public AudioClip detonate;
+
+	public bool activated;
+
+	public bool thrust;
+
+	public float speed;
+
+	public float maxVelocity;
+
+	public float turnSpeed;
+
+	public float damage;
+
+	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
+	{
+		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
+		var radians = degrees * 0.0174532924f;
+		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
+	}
+
+	public virtual float VectorToZ(Vector3 vec)
+	{
+		var direction = vec.normalized;
+		var angle = (Mathf.Atan2(direction.y, direction.x) * 57.29578f + 270) % 360;
+		return angle;
+	}
+
+	public virtual void TargetAcquire(GameObject enemy)
+	{
+		target = enemy;
+	}
+
+	public virtual void Start()
+	{
+		playership = GameObject.FindWithTag("Ship");
+		shipScript = ((ShipControl)playership.GetComponent(typeof(ShipControl)));
+		thrust = false;
+		activated = false;
+		speed = 80000;
+		// At the 80 velocity cap the exhaust emission rate is 400.
+		maxVelocity = 80;
+		turnSpeed = 8;
+		damage = 14;
+		StartCoroutine_Auto(DelayedActivate());
+	}
+
+	public virtual IEnumerator DelayedActivate()
+	{
+		// The collider stays off until activation, presumably so the missile doesn't collide on
+		// launch.
+		yield return new WaitForSeconds((float)1);
+		activated = true;
+		thrust = true;
+		collider.enabled = true;
+	}
+
+	public virtual void TurnTowardTarget()
+	{
+		var direction = target.transform.position - transform.position;
+		var desiredRotation = Quaternion.FromToRotation(Vector3.up, direction);
+		if (shipScript.paused)
+		{
+			// While paused the missile holds its heading, but thrust in FixedUpdate is not stopped
+			// here.
+			desiredRotation = transform.rotation;
+		}
+		transform.rotation = Quaternion.RotateTowards(transform.rotation, desiredRotation, turnSpeed * 40 * Time.deltaTime);
+	}
+
+	public virtual void Update()
+	{
+		if (activated && playership != null)
+		{
+			if (target == null)
+			{
+				var enemies = (GameObject[])GameObject.FindGameObjectsWithTag("Enemy");
+				// Merchants are looked up, but only enemies within 400 of the player become
+				// candidates.
+				var merchants = (GameObject[])GameObject.FindGameObjectsWithTag("Merchant");
+				var candidates = new UnityScript.Lang.Array();
+				var index = 0;
+				var enemyList = enemies;
+				var enemyCount = enemyList.Length;
+				for (; index < enemyCount; index++)
+				{
+					if (Vector3.Distance(playership.transform.position, enemies[index].transform.position) < 400)
+					{
+						candidates.Push(enemies[index]);
+					}
+				}
+				// With no candidate in range the missile self-destructs instead of flying blind.
+				if (candidates.length == 0)
+				{
+					UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+					UnityEngine.Object.Destroy(gameObject);
+					return;
+				}
+				else
+				{
+					var targets = (GameObject[])candidates.ToBuiltin(typeof(GameObject));
+					// The int Random.Range excludes the max, so any candidate index can be picked.
+					target = targets[Random.Range(0, candidates.length)];
+				}
+			}
+			if (target != null)
+			{
+				TurnTowardTarget();
+			}
+			else
+			{
+				// Reached when a locked target was destroyed this frame; the missile does not
+				// retarget.
+				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+				UnityEngine.Object.Destroy(gameObject);
+			}
+		}
+		else if (playership == null)
+		{
+			UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+			UnityEngine.Object.Destroy(gameObject);
+		}
+	}
+
+	public virtual void FixedUpdate()
+	{
+		if (thrust)
+		{
+			var forward = QuaternionToUnitVector(transform.rotation);
+			GetComponent<Rigidbody>().AddForce(forward * speed);
+			GetComponent<Rigidbody>().velocity = Vector3.ClampMagnitude(GetComponent<Rigidbody>().velocity, maxVelocity);
+			exhaustEmitter.emissionRate = GetComponent<Rigidbody>().velocity.magnitude * 5;
+		}
+		else
+		{
+			exhaustEmitter.emissionRate = (float)0;
+		}
+	}
+
+	public virtual void OnCollisionEnter(Collision collision)
+	{
+		GameObject other;
+		other = collision.gameObject;
+		if (other.tag == "Enemy" || other.tag == "Merchant")
+		{
+			// The float damage is truncated to an int for ApplyDamage.
+			other.SendMessage("ApplyDamage", (int)damage);
+			UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+			UnityEngine.Object.Destroy(gameObject);
+		}
+	}
+}
