@@ -160,6 +160,7 @@ namespace UnityEngine
 			foreach (GameObject g in scene.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
 			scene.Clear(); behaviours.Clear(); unstarted.Clear(); routines.Clear(); doomed.Clear(); contacts.Clear();
 			pressed = null;
+			Gui.Clear();
 			levelClock = 0;
 			LoadedLevel = name;
 			Output("level " + name);

@@ -195,7 +195,9 @@ namespace UnityEngine
 		{
 			if (parentTransform != null) parentTransform.children.Remove(this);
 			parentTransform = value;
-			if (value != null) value.children.Add(this);
+			if (value == null) return;
+			value.children.Add(this);
+			if (value.gameObject.prefab) Engine.MakePrefab(gameObject);
 		}
 
 		public Vector3 position
