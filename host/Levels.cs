@@ -203,6 +203,8 @@ namespace Host
 			GameObject ship, shields;
 			TutorialShipControl control = Ship<TutorialShipControl>(kit, Vector3.zero, notification, out ship, out shields);
 			var gui = ship.AddComponent<TutorialShipGUI>();
+			// The tutorial starts with every system off; its steps have the player switch them on.
+			gui.fighterRegenBool = gui.healthRegenBool = gui.shieldsRegenBool = gui.gunRegenBool = false;
 			gui.control = control;
 			gui.shields = shields;
 			control.GUIscript = gui;
@@ -221,6 +223,7 @@ namespace Host
 			Material[] fighterLevels = Materials("Fighter Level 0", "Fighter Level 1", "Fighter Level 2", "Fighter Level 3");
 			Material[] pirateLevels = Materials("High 0", "High 1", "High 2", "High 3", "High 4", "High 5", "High 6");
 			kit.drone.GetComponent<DroneAI>().droneLevelMaterials = fighterLevels;
+			kit.drone.GetComponent<droneGUI>().ship = kit.drone.transform;
 			kit.pirate.GetComponent<PirateAI>().levelMaterials = pirateLevels;
 
 			GameObject sun = Make("Sun", Vector3.zero, "Sun", 10);

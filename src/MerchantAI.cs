@@ -150,9 +150,8 @@ public class MerchantAI : MonoBehaviour
 		}
 		else
 		{
-			// overrideTarget is stored as an absolute point but used here as a direction; the two
-			// only match near the point where SunCheck ran.
-			direction = overrideTarget;
+			// overrideTarget is the point SunCheck found clear of the sun.
+			direction = overrideTarget - transform.position;
 		}
 		var desiredRotation = Quaternion.FromToRotation(Vector3.up, direction);
 		// A zero direction makes FromToRotation give NaN; the warning is logged but the rotation

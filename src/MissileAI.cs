@@ -5,8 +5,8 @@ using UnityScript.Lang;
 using Random = UnityEngine.Random;
 
 /// <summary>
-/// Homing missile that stays inert for one second, then locks onto a random pirate near the player
-/// and dies on contact.
+/// Homing missile that stays inert for one second, then locks onto a random pirate or merchant
+/// near the player and dies on contact.
 /// </summary>
 [Serializable]
 public class MissileAI : MonoBehaviour
@@ -100,8 +100,7 @@ public class MissileAI : MonoBehaviour
 			if (target == null)
 			{
 				var enemies = (GameObject[])GameObject.FindGameObjectsWithTag("Enemy");
-				// Merchants are looked up, but only enemies within 400 of the player become
-				// candidates.
+				// Enemies and merchants within 400 of the player become candidates.
 				var merchants = (GameObject[])GameObject.FindGameObjectsWithTag("Merchant");
 				var candidates = new UnityScript.Lang.Array();
 				var index = 0;
@@ -112,6 +111,13 @@ public class MissileAI : MonoBehaviour
 					if (Vector3.Distance(playership.transform.position, enemies[index].transform.position) < 400)
 					{
 						candidates.Push(enemies[index]);
+					}
+				}
+				for (index = 0; index < merchants.Length; index++)
+				{
+					if (Vector3.Distance(playership.transform.position, merchants[index].transform.position) < 400)
+					{
+						candidates.Push(merchants[index]);
 					}
 				}
 				// With no candidate in range the missile self-destructs instead of flying blind.

@@ -42,10 +42,10 @@ static class Play
 		throw new KeyNotFoundException(start);
 	}
 
-	/// <summary>Clicks the centre of the GUI call that starts with the given text.</summary>
+	/// <summary>Clicks the centre of the GUI call that starts with the given text, and lets a frame pass.</summary>
 	public static void Press(string start)
 	{
 		Rect r = GuiRect(start);
-		Do($"click {(int)(r.x + r.width / 2)} {(int)(r.y + r.height / 2)}");
+		Do($"click {(int)(r.x + r.width / 2)} {(int)(r.y + r.height / 2)}", "wait");
 	}
 }
