@@ -118,6 +118,7 @@ namespace Host
 			kit.ore = Prefab(Make("Floratite", Vector3.zero, "Flouratite"));
 			Model(kit.ore, "Floratite");
 			Sphere(kit.ore, 1.5f);
+			kit.ore.AddComponent<Rigidbody>();
 			kit.ore.AddComponent<TOre>();
 
 			kit.missile = Prefab(Make("Missile", Vector3.zero, "Missle"));
