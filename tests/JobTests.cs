@@ -3,21 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>One short test a job, played through host/'s levels as a player would.</summary>
-public class JobTests : System.IDisposable
+public class JobTests : GameTest
 {
-	public void Dispose() { Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors)); }
-
 	static GameObject Named(string name) { return Engine.Scene.First(g => g.name == name); }
-	static int Count(string tag) { return GameObject.FindGameObjectsWithTag(tag).Length; }
-
-	/// <summary>Screen pixels (top-left origin) of a world point, as show prints them.</summary>
-	static string At(Vector3 world)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		return (int)s.x + " " + (int)(Screen.height - s.y);
-	}
-
-	static ShipControl Ship() { return Play.Find<ShipControl>("Ship"); }
 
 	static PirateAI PirateNearShip(Vector3 offset)
 	{

@@ -1,6 +1,23 @@
 using System.Collections.Generic;
 using Host;
 using UnityEngine;
+using Xunit;
+
+/// <summary>A test played through a level; it fails when a script threw.</summary>
+public abstract class GameTest : System.IDisposable
+{
+	public void Dispose() { Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors)); }
+
+	protected static int Count(string tag) { return GameObject.FindGameObjectsWithTag(tag).Length; }
+	protected static ShipControl Ship() { return Play.Find<ShipControl>("Ship"); }
+
+	/// <summary>Screen pixels (top-left origin) of a world point, as show prints them.</summary>
+	protected static string At(Vector3 world)
+	{
+		Vector3 s = Camera.main.WorldToScreenPoint(world);
+		return (int)s.x + " " + (int)(Screen.height - s.y);
+	}
+}
 
 /// <summary>Starts a level from host/'s builders and drives it with the host's typed commands.</summary>
 static class Play

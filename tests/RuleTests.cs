@@ -44,19 +44,8 @@ public class RuleTests
 }
 
 /// <summary>The rules, branches and error paths under the jobs, in each part of the game.</summary>
-public class PlayRuleTests : System.IDisposable
+public class PlayRuleTests : GameTest
 {
-	public void Dispose() { Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors)); }
-
-	static int Count(string tag) { return GameObject.FindGameObjectsWithTag(tag).Length; }
-	static ShipControl Ship() { return Play.Find<ShipControl>("Ship"); }
-
-	static string At(Vector3 world)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		return (int)s.x + " " + (int)(Screen.height - s.y);
-	}
-
 	static PirateAI[] Pirates() { return System.Array.ConvertAll(GameObject.FindGameObjectsWithTag("Enemy"), e => e.GetComponent<PirateAI>()); }
 
 	static void MoveAllPiratesAway()

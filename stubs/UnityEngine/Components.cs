@@ -48,7 +48,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public Vector3[] positions = new Vector3[2];
+		readonly Vector3[] positions = new Vector3[2];
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 	}
 
@@ -96,7 +96,7 @@ namespace UnityEngine
 	/// <summary>A perspective camera 60 degrees high, looking along +z.</summary>
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
+		const float FieldOfView = 60;
 
 		public static Camera main
 		{
@@ -107,7 +107,7 @@ namespace UnityEngine
 			}
 		}
 
-		float HalfHeight(float depth) { return depth * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+		float HalfHeight(float depth) { return depth * (float)Math.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad); }
 		static float Aspect { get { return (float)Screen.width / Screen.height; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
@@ -144,7 +144,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 	}
 
@@ -163,7 +162,6 @@ namespace UnityEngine
 				best = t;
 				hitInfo.point = ray.origin + ray.direction * t;
 				hitInfo.normal = (hitInfo.point - c.transform.position).normalized;
-				hitInfo.distance = t;
 				hitInfo.collider = c;
 			}
 			return hitInfo.collider != null;

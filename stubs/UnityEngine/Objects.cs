@@ -74,7 +74,6 @@ namespace UnityEngine
 		internal bool prefab;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
