@@ -135,12 +135,13 @@ namespace UnityEngine
 			foreach (Transform child in t.children) Collect(child, type, found);
 		}
 
-		/// <summary>Copies every field value, pointing references into the copied hierarchy at the copies.</summary>
-		internal virtual void CopyFrom(Component source, Dictionary<Object, Object> map)
+		/// <summary>Copies every field value but the engine's started flag, pointing references into the copied hierarchy at the copies.</summary>
+		internal void CopyFrom(Component source, Dictionary<Object, Object> map)
 		{
 			for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(this, Remap(f.GetValue(source), map));
+				if (t != typeof(MonoBehaviour))
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(this, Remap(f.GetValue(source), map));
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)
