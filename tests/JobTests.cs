@@ -7,12 +7,6 @@ public class JobTests : GameTest
 {
 	static GameObject Named(string name) { return Engine.Scene.First(g => g.name == name); }
 
-	static PirateAI PirateNearShip(Vector3 offset)
-	{
-		PirateAI pirate = Play.Find<PirateAI>("Enemy");
-		pirate.transform.position = Ship().transform.position + offset;
-		return pirate;
-	}
 
 	[Fact]
 	public void TitleShowsTheStoryOpensEachLevelAndQuits()
@@ -217,7 +211,7 @@ public class JobTests : GameTest
 	{
 		Play.Level("SystemA");
 		ShipControl ship = Ship();
-		Object.Instantiate(ship.pirateShip.GetComponent<PirateAI>().Flouratite, ship.transform.position + new Vector3(30, 0, 0), Quaternion.identity);
+		DropOre(ship.transform.position + new Vector3(30, 0, 0));
 		Play.Do("wait 60");
 		Assert.Equal(0, Count("Flouratite"));
 		Assert.InRange(ship.money, 522, 538);

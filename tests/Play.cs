@@ -11,6 +11,19 @@ public abstract class GameTest : System.IDisposable
 	protected static int Count(string tag) { return GameObject.FindGameObjectsWithTag(tag).Length; }
 	protected static ShipControl Ship() { return Play.Find<ShipControl>("Ship"); }
 
+	protected static PirateAI PirateNearShip(Vector3 offset)
+	{
+		PirateAI pirate = Play.Find<PirateAI>("Enemy");
+		pirate.transform.position = Ship().transform.position + offset;
+		return pirate;
+	}
+
+	/// <summary>A piece of the level's Floratite, as a dying pirate drops it.</summary>
+	protected static void DropOre(Vector3 position)
+	{
+		Object.Instantiate(Ship().pirateShip.GetComponent<PirateAI>().Flouratite, position, Quaternion.identity);
+	}
+
 	/// <summary>Screen pixels (top-left origin) of a world point, as show prints them.</summary>
 	protected static string At(Vector3 world)
 	{

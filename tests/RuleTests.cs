@@ -57,8 +57,7 @@ public class PlayRuleTests : GameTest
 	public void LaserMissesBeyondItsRangeAndSpendsItsAmmo()
 	{
 		Play.Level("SystemA");
-		PirateAI pirate = Pirates()[0];
-		pirate.transform.position = Ship().transform.position + new Vector3(200, 0, 0);
+		PirateAI pirate = PirateNearShip(new Vector3(200, 0, 0));
 		Play.Do("wait", "click " + At(pirate.transform.position));
 		Assert.Equal(30, pirate.hitPoints);
 		Assert.True(Ship().gunAmmo < 93);
@@ -121,8 +120,7 @@ public class PlayRuleTests : GameTest
 	{
 		Play.Level("SystemA");
 		ShipControl ship = Ship();
-		PirateAI pirate = Pirates()[0];
-		pirate.transform.position = ship.transform.position + new Vector3(0, 8, 0);
+		PirateAI pirate = PirateNearShip(new Vector3(0, 8, 0));
 		Play.Do("wait");
 		Assert.Equal(30, ship.shieldHP, 0);
 		Assert.Equal(20, pirate.hitPoints);
@@ -241,8 +239,7 @@ public class PlayRuleTests : GameTest
 	{
 		Play.Level("SystemA");
 		ShipControl ship = Ship();
-		PirateAI pirate = Pirates()[0];
-		pirate.transform.position = ship.transform.position + new Vector3(300, 0, 0);
+		PirateAI pirate = PirateNearShip(new Vector3(300, 0, 0));
 		ship.missileCount = 1;
 		Play.Do("rclick " + At(pirate.transform.position), "key left shift", "wait 55");
 		Object.Destroy(pirate.gameObject);
@@ -273,8 +270,7 @@ public class PlayRuleTests : GameTest
 	{
 		Play.Level("SystemA");
 		ShipControl ship = Ship();
-		PirateAI pirate = Pirates()[0];
-		pirate.transform.position = ship.transform.position + new Vector3(0, -300, 0);
+		PirateAI pirate = PirateNearShip(new Vector3(0, -300, 0));
 		Play.Do("wait");
 		Assert.True(pirate.interested);
 		pirate.transform.position = ship.transform.position + new Vector3(0, -420, 0);
@@ -299,8 +295,7 @@ public class PlayRuleTests : GameTest
 		drone.hitPoints = 0;
 		Play.Do("wait");
 		Assert.True(drone != null);
-		PirateAI pirate = Pirates()[0];
-		pirate.transform.position = ship.transform.position + new Vector3(0, 350, 0);
+		PirateAI pirate = PirateNearShip(new Vector3(0, 350, 0));
 		drone.transform.position = ship.transform.position + new Vector3(0, 450, 0);
 		Play.Do("wait");
 		Assert.Equal(ship.gameObject, drone.target);
@@ -311,7 +306,7 @@ public class PlayRuleTests : GameTest
 	{
 		Play.Level("SystemA");
 		ShipControl ship = Ship();
-		Object.Instantiate(ship.pirateShip.GetComponent<PirateAI>().Flouratite, new Vector3(0, 150, 0), Quaternion.identity);
+		DropOre(new Vector3(0, 150, 0));
 		Play.Do("wait 2");
 		Assert.Equal(0, Count("Flouratite"));
 		Assert.Equal(500, ship.money);
