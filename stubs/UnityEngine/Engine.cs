@@ -258,10 +258,14 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Exception inner = e.InnerException;
-				Errors.Add(inner.ToString());
-				Output(inner.GetType().Name + ": " + inner.Message + " in " + b.GetType().Name + "." + m.Name);
+				Report(e.InnerException, b.GetType().Name + "." + m.Name);
 			}
+		}
+
+		static void Report(Exception e, string where)
+		{
+			Errors.Add(e.ToString());
+			Output(e.GetType().Name + ": " + e.Message + " in " + where);
 		}
 
 		/// <summary>Calls the method of that name on each behaviour of the object; a number is converted to the parameter's type.</summary>
@@ -310,8 +314,7 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				r.done = true;
-				Errors.Add(e.ToString());
-				Output(e.GetType().Name + ": " + e.Message + " in a coroutine of " + r.owner.GetType().Name);
+				Report(e, "a coroutine of " + r.owner.GetType().Name);
 				return;
 			}
 			var wait = r.body.Current as WaitForSeconds;
@@ -319,7 +322,7 @@ namespace UnityEngine
 			r.resumeAt = wait == null ? 0 : clock + wait.seconds;
 		}
 
-		internal static IEnumerable<Collider> Colliders()
+		internal static List<Collider> Colliders()
 		{
 			return scene.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed && !c.gameObject.destroyed).ToList();
 		}
@@ -338,7 +341,7 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody body in scene.SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
 				body.transform.position += body.velocity * Time.fixedDeltaTime;
-			var cols = Colliders().ToList();
+			var cols = Colliders();
 			var entered = new List<(Collider, Collider)>();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++)
