@@ -39,11 +39,17 @@ namespace UnityEngine
 			return new Rect(x, y, Math.Max(0, Math.Min(r.xMax, clip.xMax) - x), Math.Max(0, Math.Min(r.yMax, clip.yMax) - y));
 		}
 
+		/// <summary>The rect on the screen: offset and clipped by the groups around it.</summary>
+		static Rect Place(Rect r)
+		{
+			if (groups.Count == 0) return r;
+			Vector2 offset = groups.Peek().offset;
+			return Clip(new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height), groups.Peek().clip);
+		}
+
 		static Rect Record(string kind, Rect r, string text)
 		{
-			Vector2 offset = groups.Count == 0 ? Vector2.zero : groups.Peek().offset;
-			r = new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height);
-			if (groups.Count > 0) r = Clip(r, groups.Peek().clip);
+			r = Place(r);
 			Engine.Gui.Add(new GuiCall { Kind = kind, Rect = r, Text = text });
 			return r;
 		}
@@ -72,9 +78,7 @@ namespace UnityEngine
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
 		{
 			Vector2 offset = groups.Count == 0 ? Vector2.zero : groups.Peek().offset;
-			Rect clip = Record("Group", position, "");
-			Engine.Gui.RemoveAt(Engine.Gui.Count - 1);
-			groups.Push((new Vector2(offset.x + position.x - scrollPosition.x, offset.y + position.y - scrollPosition.y), clip));
+			groups.Push((new Vector2(offset.x + position.x - scrollPosition.x, offset.y + position.y - scrollPosition.y), Place(position)));
 			return scrollPosition;
 		}
 		public static void EndScrollView() { groups.Pop(); }
