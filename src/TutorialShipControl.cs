@@ -654,7 +654,7 @@ public class TutorialShipControl : MonoBehaviour{
 		else if (stepNum == 12){
 			StartCoroutine(NotifyFade("Another enemy! Time to put your Drone to work. Press \n(Space) to toggle the state of Drone activation."));
 			if (Input.GetKeyDown(KeyCode.Space)){
-				stepNum = 13; Time.timeScale = 1; paused = false; skipped = false;
+				stepNum = 13; Time.timeScale = 1; paused = false; skipped = false; dronesLaunched = true;
 			}
 		}
 		else if (stepNum == 13){

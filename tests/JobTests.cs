@@ -356,6 +356,11 @@ public class JobTests : GameTest
 		Assert.StartsWith("You can monitor", ship.notification.text);
 		Play.Do("key 2", "key 3", "wait 410");
 		Assert.StartsWith("Another enemy!", ship.notification.text);
+		Play.Do("key space");
+		Assert.StartsWith("When Drones are active", ship.notification.text);
+		Assert.NotNull(GameObject.FindWithTag("Drone"));
+		Play.Do("wait 100");
+		Assert.StartsWith("More enemies!", ship.notification.text);
 		Play.Press("Skip");
 		Assert.Equal("SystemA", Engine.LoadedLevel);
 	}
