@@ -64,6 +64,7 @@ namespace Host
 		{
 			var laser = Child(g, "Laser", Vector3.zero).AddComponent<LineRenderer>();
 			laser.sharedMaterials = Materials("Laser");
+			laser.enabled = false;
 			return laser;
 		}
 

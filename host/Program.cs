@@ -101,7 +101,7 @@ namespace Host
 				if (text != null) output.WriteLine(string.Format(CultureInfo.InvariantCulture, "text \"{0}\" alpha {1:0.00}", text.text.Replace("\n", "\\n"), text.material.color.a));
 			}
 			foreach (GameObject g in Engine.Scene)
-				if (g.tag != "Untagged" || g.GetComponent<MonoBehaviour>() != null)
+				if (g.tag != "Untagged" || g.GetComponent<MonoBehaviour>() != null || (g.renderer != null && g.renderer.enabled))
 					output.WriteLine(g.name + " tag " + g.tag + " at " + g.transform.position + " rot " + g.transform.rotation.eulerAngles + Screen2D(g.transform.position));
 		}
 	}

@@ -255,6 +255,20 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void ShowListsWhatTheFrameDraws()
+	{
+		Play.Level("SystemA");
+		Play.Do("rclick " + At(PirateNearShip(new Vector3(-120, 0, 0)).transform.position));
+		var output = new System.IO.StringWriter();
+		Host.Commands.Run("show", output);
+		string[] lines = output.ToString().Split('\n');
+		Assert.Contains(lines, l => l.StartsWith("gui "));
+		Assert.Contains(lines, l => l.StartsWith("Reticule(Clone) tag Untagged at "));
+		Assert.Contains(lines, l => l.StartsWith("Planet 1 tag Untagged at "));
+		Assert.DoesNotContain(lines, l => l.StartsWith("Drone1 ") || l.StartsWith("Laser "));
+	}
+
+	[Fact]
 	public void EscapePausesAndOffersQuitAndMusic()
 	{
 		Play.Level("SystemA");
