@@ -60,6 +60,7 @@ public class CameraFly : MonoBehaviour {
         style = new GUIStyle();
         style.fontSize = 16;
         style.normal.textColor = Color.white;
+        UpdateScreenSize();
     }
     
     // Update is called once per frame

@@ -141,6 +141,7 @@ public class DroneAI : MonoBehaviour {
         if(shipScript.paused) rotation = transform.rotation; //will cause ship to stop rotating, if rotation code is still enabled
 
         transform.rotation = Quaternion.RotateTowards(transform.rotation,rotation,turnSpeed * 40 * Time.deltaTime);
+        if(shipScript.paused) return; //thrust and lock keep their last state while paused
         
         if(Quaternion.Angle(transform.rotation,rotation) > 35f) { //stop thrust if we aren't looking at target
             thrust = false; 
@@ -264,9 +265,8 @@ public class DroneAI : MonoBehaviour {
                 laser.enabled = true;
                 laserTime -= Time.deltaTime;
                 if(laserTime <= 0) {
-                    // Damage lands when the beam ends and is a fixed 5; weaponDamage is not used
-                    // here.
-                    target.SendMessage("ApplyDamage",5);
+                    // Damage lands when the beam ends.
+                    target.SendMessage("ApplyDamage",(int)weaponDamage);
                     target.SendMessage("SetTarget",gameObject);
                 }
             } else laser.enabled = false;
@@ -298,7 +298,7 @@ public class DroneAI : MonoBehaviour {
         renderers = GetComponentsInChildren(typeof(Renderer));
 
         foreach(Renderer r in renderers) {
-            DestroyImmediate(r.renderer.material);
+            foreach(Material m in r.renderer.materials) DestroyImmediate(m);
         }
     }
 

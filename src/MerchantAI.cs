@@ -210,9 +210,8 @@ public class MerchantAI : MonoBehaviour
 		ray = new Ray(transform.position, direction);
 		interrupt = false;
 		// Layer mask 1024 is layer 10 only. Each hit bends the direction by 10 units along the hit
-		// normal and casts again until the path is clear. If no bend clears the obstacle, this
-		// loop never ends.
-		while (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1024))
+		// normal and casts again until the path, as far as the direction reaches, is clear.
+		while (Physics.Raycast(ray, out hit, direction.magnitude, 1024))
 		{
 			interrupt = true;
 			var previousDirection = direction;

@@ -208,6 +208,11 @@ public class PirateAI : MonoBehaviour
 		{
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, desiredRotation, turnSpeed * 40 * Time.deltaTime);
 		}
+		// Thrust and lock keep their last state while paused.
+		if (shipScript.paused)
+		{
+			return;
+		}
 		// Pirates only thrust while engaged and within 35° of the target. Firing needs the tighter
 		// 10° lock.
 		if (Quaternion.Angle(transform.rotation, desiredRotation) > 35.0f || !interested)
@@ -262,11 +267,11 @@ public class PirateAI : MonoBehaviour
 		if (playership != null)
 		{
 			distance = Vector3.Distance(playership.transform.position, transform.position);
-			// Idle pirates skip all later work, including the indicator and death handling, until
-			// the player comes within 400.
+			// Idle pirates skip all later work, including the indicator, until the player comes
+			// within 400 or they have no hit points left.
 			if (!interested || target == null)
 			{
-				if (distance < 400)
+				if (distance < 400 || hitPoints <= 0)
 				{
 					interested = true;
 					target = playership;
@@ -324,9 +329,8 @@ public class PirateAI : MonoBehaviour
 			{
 				reticule.transform.position = transform.position;
 			}
-			// The range check comes before the hit-point check, so a pirate beyond maxDist with no
-			// hit points left is not destroyed this frame.
-			if (distance > maxDist)
+			// A pirate with no hit points left is destroyed even beyond maxDist.
+			if (distance > maxDist && hitPoints > 0)
 			{
 				interested = false;
 				target = null;
@@ -367,7 +371,7 @@ public class PirateAI : MonoBehaviour
 					}
 				}
 			}
-			if (laserTime > 0)
+			if (laserTime > 0 && target != null)
 			{
 				laser.SetPosition(0, transform.position);
 				laser.SetPosition(1, target.transform.position);
@@ -441,9 +445,12 @@ public class PirateAI : MonoBehaviour
 		var rendererCount = ((System.Array)rendererList).Length;
 		for (; index < rendererCount; index++)
 		{
-			// Reading .material creates a per-object copy of the material, so each one is
+			// Reading .materials creates a per-object copy of each material slot, so each one is
 			// destroyed with the pirate.
-			UnityEngine.Object.DestroyImmediate(((Renderer)renderers[index]).renderer.material);
+			foreach (var material in ((Renderer)renderers[index]).renderer.materials)
+			{
+				UnityEngine.Object.DestroyImmediate(material);
+			}
 		}
 	}
 }

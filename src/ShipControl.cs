@@ -318,6 +318,7 @@ public class ShipControl : MonoBehaviour {
 			//If halfTurn not "pointing away" from current direction adjust by 180 degrees
 			if( Quaternion.Angle(Quaternion.FromToRotation(Vector3.up, curVector),halfTurn) > 90 ){
 				angle = (angle + 180)%360;
+				normMidAngle = 180 - normMidAngle;
 				halfTurn.eulerAngles = new Vector3(0,0,angle);
 			}
 			
@@ -461,7 +462,8 @@ public class ShipControl : MonoBehaviour {
 		notification.material.color = curColor;
 		notifyFade = false;
 		yield return new WaitForSeconds(2);
-		notifyFade = true;
+		if( notification.text == message ) //a newer message keeps its own two seconds
+			notifyFade = true;
 	}
 	
 	
@@ -789,7 +791,7 @@ public class ShipControl : MonoBehaviour {
 			
 			if(turning) //if doing force turn perform it
 				DoTurn();
-			else if (!Input.GetKey("s") && !Input.GetKey("w")){ //If not performing a force turn or WSAD thrust, update current vector with current angle (Helps for smooth turns) and maxV with last
+			else if (!Input.GetKey("s") && !Input.GetKey("w") && !Input.GetKey(KeyCode.DownArrow) && !Input.GetKey(KeyCode.UpArrow)){ //If not performing a force turn or WSAD thrust, update current vector with current angle (Helps for smooth turns) and maxV with last
 				curVector = QuaternionToUnitVector(transform.rotation);
 				curVector *= newVector.magnitude; 
 			}
@@ -908,15 +910,16 @@ public class ShipControl : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Accessing renderer.material creates a per-renderer material instance, so each one is
-	/// destroyed here to free it.
+	/// Accessing renderer.materials creates a per-renderer instance of each material, so each one
+	/// is destroyed here to free it.
 	/// </summary>
 	public virtual void OnDestroy(){ //Checks for renderers and destroys them and all their materials when destroy is called
 		Component[] droneRenders;
 		droneRenders = GetComponentsInChildren( typeof(Renderer) );
 	
 		foreach (Renderer rend in droneRenders)
-			DestroyImmediate(rend.renderer.material);
+			foreach (Material mat in rend.renderer.materials)
+				DestroyImmediate(mat);
 				
 	}
 	

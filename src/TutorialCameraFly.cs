@@ -82,6 +82,7 @@ public class TutorialCameraFly : MonoBehaviour
 		style = new GUIStyle();
 		style.fontSize = 16;
 		style.normal.textColor = Color.white;
+		UpdateScreenSize();
 	}
 	
 	// Update is called once per frame

@@ -78,6 +78,8 @@ public class TutorialDroneAI : MonoBehaviour
 		}
 		//smooth towards AI
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, aq, turnSpeed*40*Time.deltaTime);
+		// Thrust and lock keep their last state while paused.
+		if(shipScript.paused) return;
 		//begin thrust when turret is facing it's target
 		if(Quaternion.Angle(transform.rotation, aq) > 35)
 		{
@@ -294,11 +296,10 @@ public class TutorialDroneAI : MonoBehaviour
 				laser.SetPosition(1, target.transform.position);
 				laser.enabled = true;
 				laserTime -= Time.deltaTime;
-				// Damage lands once, on the frame the 0.1 s beam runs out, and the fixed 5 is
-				// used, not weaponDamage.
+				// Damage lands once, on the frame the 0.1 s beam runs out.
 				if(laserTime <= 0)
 				{
-					target.SendMessage("ApplyDamage", 5);
+					target.SendMessage("ApplyDamage", (int)weaponDamage);
 					target.SendMessage("SetTarget", gameObject);
 				}
 			}

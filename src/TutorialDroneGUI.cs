@@ -49,6 +49,7 @@ public class TutorialDroneGUI : MonoBehaviour
 		
 		// Start the main group
 		GUI.BeginGroup (new Rect (pos.x, pos.y, size.x, size.y));
+		GUI.Box (new Rect (0,0, size.x, size.y), progressBarEmpty);
 		
 		// Start the inner group 
 		GUI.BeginGroup (new Rect (0, 0, size.x*healthBarDisplay, size.y));

@@ -118,6 +118,7 @@ public class TutorialMissileAI : MonoBehaviour
 						// With nothing in range the missile blows up right away rather than flying
 						// on.
 						Destroy(gameObject);
+						return;
 					}
 				}
 				

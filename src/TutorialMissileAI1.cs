@@ -114,6 +114,7 @@ public class TutorialMissileAI1 : MonoBehaviour
 						Instantiate(deathExplosion, transform.position, transform.rotation);
 						// Nothing within 400 of the ship, so the missile blows itself up.
 						Destroy(gameObject);
+						return;
 					}
 				}
 				

@@ -110,12 +110,13 @@ public class TutorialPirateAI : MonoBehaviour {
 		Vector3 desiredV = target.transform.position - this.transform.position;
 		Quaternion targetRot = Quaternion.FromToRotation(Vector3.up, desiredV);
 		// While the player's game is paused, the target rotation equals the current one, so the
-		// ship stops turning and the angle checks below keep their last result.
+		// ship stops turning, and the angle checks below are skipped and keep their last result.
 		if(shipScript.paused) targetRot = this.transform.rotation;
 		
 		// Turns at most turnSpeed*40 degrees per second; the default 1.5 gives 60 degrees per
 		// second.
 		this.transform.rotation = Quaternion.RotateTowards (this.transform.rotation, targetRot, turnSpeed*40 * Time.deltaTime);
+		if(shipScript.paused) return;
 		
 		// Thrust is allowed only within 35 degrees of the target; firing also needs a lock within
 		// 10 degrees.
@@ -155,6 +156,8 @@ public class TutorialPirateAI : MonoBehaviour {
 		
 		if(playership != null) {
 			distance = Vector3.Distance(playership.transform.position, this.transform.position);
+			// A ship out of hit points takes the engaged branch below, which holds the death check.
+			if(hitPoints <= 0) SetTarget(playership);
 			
 			if(interested && target != null) {
 				targetDistance = Vector3.Distance(target.transform.position, this.transform.position);
@@ -193,9 +196,9 @@ public class TutorialPirateAI : MonoBehaviour {
 				
 				if(reticule != null) reticule.transform.position = this.transform.position;
 				
-				// Range is measured to the player, not the target. Giving up takes priority over
-				// the death check, so a ship beyond maxDist does not die even at zero hit points.
-				if(distance > maxDist) {
+				// Range is measured to the player, not the target. A ship with no hit points left
+				// dies instead of giving up.
+				if(distance > maxDist && hitPoints > 0) {
 					interested = false;
 					target = null;
 					thrust = false;
@@ -225,7 +228,7 @@ public class TutorialPirateAI : MonoBehaviour {
 					}
 				}
 			
-				if (laserTime > 0) {
+				if (laserTime > 0 && target != null) {
 					laser.SetPosition (0, transform.position);
 					laser.SetPosition (1, target.transform.position);
 					laser.enabled = true;

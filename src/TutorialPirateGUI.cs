@@ -45,6 +45,7 @@ public class TutorialPirateGUI : MonoBehaviour {
 		
  		//begin the GUI for our stuff
         GUI.BeginGroup (new Rect (pos.x, pos.y, size.x, size.y));
+        GUI.Box (new Rect (0,0,size.x,size.y), progressBarEmpty);
  
         // create a clipping area using th second BeginGroup so we can reveal portions of the progress
         // bar based on the value of the progress

@@ -202,6 +202,7 @@ public class TutorialShipControl : MonoBehaviour{
 			// 90 degrees of the current heading.
 			if (Quaternion.Angle(Quaternion.FromToRotation(Vector3.up, curVector), halfTurn) > 90){
 				midZ = (midZ + 180)%360;
+				normMidAngle = 180 - normMidAngle;
 				halfTurn.eulerAngles = new Vector3(0, 0, midZ);
 			}
 			if (Quaternion.Angle(Quaternion.FromToRotation(Vector3.up, curVector), Quaternion.FromToRotation(Vector3.up, newVector)) > 75){
@@ -491,8 +492,8 @@ public class TutorialShipControl : MonoBehaviour{
 				showLimit.transform.position = transform.position;
 			}
 			if (turning) DoTurn();
-			else if (!Input.GetKey("s") && !Input.GetKey("w")){
-				// When there is no turn and no W or S input, the velocity target follows the
+			else if (!Input.GetKey("s") && !Input.GetKey("w") && !Input.GetKey(KeyCode.DownArrow) && !Input.GetKey(KeyCode.UpArrow)){
+				// When there is no turn and no W, S or arrow input, the velocity target follows the
 				// ship's facing and keeps its magnitude, so steering with A and D redirects the
 				// motion.
 				curVector = QuaternionToUnitVector(transform.rotation);

@@ -708,7 +708,7 @@ public class TutorialShipGUI : MonoBehaviour
 		else
 		{
 			GUI.BeginGroup(fighterEnergyRect);
-			GUI.Box(fighterEnergyRect, barEmpty);
+			GUI.Box(new Rect(0f, 0f, fighterEnergyRect.width, fighterEnergyRect.height), barEmpty);
 			// The inner group clips the full-width texture to the power fraction. A 1/2 share
 			// shows half the bar. The same clipping trick is used for every bar below.
 			GUI.BeginGroup(new Rect(0f, 0f, sizeHealth.x * fighterRegenPower, sizeHealth.y));
@@ -742,7 +742,7 @@ public class TutorialShipGUI : MonoBehaviour
 		else
 		{
 			GUI.BeginGroup(healthEnergyRect);
-			GUI.Box(healthEnergyRect, barEmpty);
+			GUI.Box(new Rect(0f, 0f, healthEnergyRect.width, healthEnergyRect.height), barEmpty);
 			GUI.BeginGroup(new Rect(0f, 0f, sizeHealth.x * healthRegenPower, sizeHealth.y));
 			GUI.DrawTexture(new Rect(0f, 0f, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill, true);
 			GUI.EndGroup();
@@ -774,7 +774,7 @@ public class TutorialShipGUI : MonoBehaviour
 		else
 		{
 			GUI.BeginGroup(shieldsEnergyRect);
-			GUI.Box(shieldsEnergyRect, barEmpty);
+			GUI.Box(new Rect(0f, 0f, shieldsEnergyRect.width, shieldsEnergyRect.height), barEmpty);
 			GUI.BeginGroup(new Rect(0f, 0f, sizeHealth.x * shieldsRegenPower, sizeHealth.y));
 			GUI.DrawTexture(new Rect(0f, 0f, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill, true);
 			GUI.EndGroup();
@@ -806,7 +806,7 @@ public class TutorialShipGUI : MonoBehaviour
 		else
 		{
 			GUI.BeginGroup(gunEnergyRect);
-			GUI.Box(gunEnergyRect, barEmpty);
+			GUI.Box(new Rect(0f, 0f, gunEnergyRect.width, gunEnergyRect.height), barEmpty);
 			GUI.BeginGroup(new Rect(0f, 0f, sizeHealth.x * gunRegenPower, sizeHealth.y));
 			GUI.DrawTexture(new Rect(0f, 0f, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill, true);
 			GUI.EndGroup();
@@ -924,7 +924,7 @@ public class TutorialShipGUI : MonoBehaviour
 			GUI.EndGroup();
 		}
 
-		Rect missileBuildRect = new Rect(topRightXUpgrade, scrX(30f) + (upgradeButtonHeight + buttonBumper) * 7, upgradeButtonWidth, upgradeButtonHeight);
+		Rect missileBuildRect = new Rect(topRightXUpgrade, scrY(30f) + (upgradeButtonHeight + buttonBumper) * 7, upgradeButtonWidth, upgradeButtonHeight);
 		// The missile button is hidden while the ship is full of missiles or a fighter is being
 		// built.
 		if (canBuildMissles && !currentlyBuilding)
@@ -941,12 +941,12 @@ public class TutorialShipGUI : MonoBehaviour
 			}
 		}
 
-		Rect fighterBuildRect = new Rect(topRightXUpgrade, scrX(30f) + (upgradeButtonHeight + buttonBumper) * 8, upgradeButtonWidth, upgradeButtonHeight);
+		Rect fighterBuildRect = new Rect(topRightXUpgrade, scrY(30f) + (upgradeButtonHeight + buttonBumper) * 8, upgradeButtonWidth, upgradeButtonHeight);
 		if (currentlyBuilding)
 		{
 			GUI.Label(new Rect(topRightXUpgrade, (upgradeButtonHeight + buttonBumper) * 8, scrX(160f), scrY(40f)), "Building " + fighterList[typeFighterBuilding] + " Drone", style);
 			GUI.BeginGroup(fighterBuildRect);
-			GUI.Box(fighterBuildRect, barEmpty);
+			GUI.Box(new Rect(0f, 0f, fighterBuildRect.width, fighterBuildRect.height), barEmpty);
 			GUI.BeginGroup(new Rect(0f, 0f, upgradeButtonWidth * percentFighterBuilt, upgradeButtonHeight));
 			GUI.DrawTexture(new Rect(0f, 0f, upgradeButtonWidth, upgradeButtonHeight / 2), buildingBar, ScaleMode.StretchToFill, true);
 			GUI.EndGroup();

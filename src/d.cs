@@ -105,6 +105,7 @@ public class d : MonoBehaviour {
 
         // turnSpeed 2.3 gives 92 degrees per second.
         transform.rotation = Quaternion.RotateTowards(transform.rotation,rotation,turnSpeed * 40 * Time.deltaTime);
+        if(shipScript.paused) return; //thrust and lock keep their last state while paused
         
         // Thrust needs the heading within 35 degrees and firing needs it within 10, so the drone
         // steers before it moves or shoots.
@@ -248,9 +249,8 @@ public class d : MonoBehaviour {
                 laser.enabled = true;
                 laserTime -= Time.deltaTime;
                 if(laserTime <= 0) {
-                    // Damage lands when the beam ends and is a fixed 5; weaponDamage is not used
-                    // here.
-                    target.SendMessage("ApplyDamage",5);
+                    // Damage lands when the beam ends.
+                    target.SendMessage("ApplyDamage",(int)weaponDamage);
                     // SetTarget tells the hit enemy which drone shot it.
                     target.SendMessage("SetTarget",gameObject);
                 }

@@ -73,6 +73,7 @@ public class mainGUI : MonoBehaviour
 		style = new GUIStyle ();
 		style.fontSize = 16;
 		style.normal.textColor = Color.white;
+		UpdateScreenSize();
 	}
 	
 	/// <summary>
@@ -102,8 +103,8 @@ public class mainGUI : MonoBehaviour
 	}
 	
 	public virtual void CheckScreenSizeChange(){
-		// Scaled sizes are refreshed only when the resolution differs from the last frame; on a
-		// 1600x900 screen nothing is rescaled until the size changes.
+		// Scaled sizes are refreshed only when the resolution differs from the last frame; Start
+		// scales them once for the first one.
 		if(lastHeight != Screen.height || lastWidth != Screen.width){
 			UpdateScreenSize();
 		}

@@ -623,7 +623,7 @@ public class shipGUI : MonoBehaviour
             else
             {
                 GUI.BeginGroup(rectFighterHealth);
-                GUI.Box(rectFighterHealth, barEmpty);
+                GUI.Box(new Rect(0, 0, rectFighterHealth.width, rectFighterHealth.height), barEmpty);
                 // The inner group clips the full-width texture to the system's power share, so the
                 // bar length shows its fraction of energy.
                 GUI.BeginGroup(new Rect(0, 0, sizeHealth.x * fighterRegenPower, sizeHealth.y));
@@ -651,7 +651,7 @@ public class shipGUI : MonoBehaviour
             else
             {
                 GUI.BeginGroup(rectHealth);
-                GUI.Box(rectHealth, barEmpty);
+                GUI.Box(new Rect(0, 0, rectHealth.width, rectHealth.height), barEmpty);
                 GUI.BeginGroup(new Rect(0, 0, sizeHealth.x * healthRegenPower, sizeHealth.y));
                 GUI.DrawTexture(new Rect(0, 0, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill);
                 GUI.EndGroup();
@@ -677,7 +677,7 @@ public class shipGUI : MonoBehaviour
             else
             {
                 GUI.BeginGroup(rectShields);
-                GUI.Box(rectShields, barEmpty);
+                GUI.Box(new Rect(0, 0, rectShields.width, rectShields.height), barEmpty);
                 GUI.BeginGroup(new Rect(0, 0, sizeHealth.x * shieldsRegenPower, sizeHealth.y));
                 GUI.DrawTexture(new Rect(0, 0, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill);
                 GUI.EndGroup();
@@ -703,7 +703,7 @@ public class shipGUI : MonoBehaviour
             else
             {
                 GUI.BeginGroup(rectGun);
-                GUI.Box(rectGun, barEmpty);
+                GUI.Box(new Rect(0, 0, rectGun.width, rectGun.height), barEmpty);
                 GUI.BeginGroup(new Rect(0, 0, sizeHealth.x * gunRegenPower, sizeHealth.y));
                 GUI.DrawTexture(new Rect(0, 0, sizeHealth.x, sizeHealth.y), energyBars, ScaleMode.StretchToFill);
                 GUI.EndGroup();
@@ -798,8 +798,7 @@ public class shipGUI : MonoBehaviour
             GUI.EndGroup();
         }
 
-        // This y offset goes through scrX, not scrY, so it scales with screen width.
-        Rect rectFabricateMissle = new Rect(topRightXUpgrade, scrX(30) + (upgradeButtonHeight + buttonBumper) * 7, upgradeButtonWidth, upgradeButtonHeight);
+        Rect rectFabricateMissle = new Rect(topRightXUpgrade, scrY(30) + (upgradeButtonHeight + buttonBumper) * 7, upgradeButtonWidth, upgradeButtonHeight);
         if (canBuildMissles && !currentlyBuilding)
         {
             if (rectFabricateMissle.Contains(new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 0)))
@@ -811,14 +810,14 @@ public class shipGUI : MonoBehaviour
                 fabricateMissles();
         }
 
-        Rect rectFabricate = new Rect(topRightXUpgrade, scrX(30) + (upgradeButtonHeight + buttonBumper) * 8, upgradeButtonWidth, upgradeButtonHeight);
+        Rect rectFabricate = new Rect(topRightXUpgrade, scrY(30) + (upgradeButtonHeight + buttonBumper) * 8, upgradeButtonWidth, upgradeButtonHeight);
         if (currentlyBuilding)
         {
             // typeFighterBuilding indexes fighterList, so any build selection must stay within
             // that array's bounds.
             GUI.Label(new Rect(topRightXUpgrade, (upgradeButtonHeight + buttonBumper) * 8, scrX(160), scrY(40)), "Building " + fighterList[typeFighterBuilding] + " Drone", style);
             GUI.BeginGroup(rectFabricate);
-            GUI.Box(rectFabricate, barEmpty);
+            GUI.Box(new Rect(0, 0, rectFabricate.width, rectFabricate.height), barEmpty);
             GUI.BeginGroup(new Rect(0, 0, upgradeButtonWidth * percentFighterBuilt, upgradeButtonHeight));
             GUI.DrawTexture(new Rect(0, 0, upgradeButtonWidth, upgradeButtonHeight / 2), buildingBar, ScaleMode.StretchToFill);
             GUI.EndGroup();

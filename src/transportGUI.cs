@@ -5,8 +5,8 @@ public class transportGUI : MonoBehaviour
 {
 	public MerchantAI AIscript;
     public Transform ship;
-    private int screenWidth = Screen.width;
-    private int screenHeight = Screen.height;//allows dynamic screen resizing
+    private int screenWidth;
+    private int screenHeight;//allows dynamic screen resizing
     private Vector3 screenPosition;
     private Vector2 pos;
 	private Vector2 size = new Vector2(100, 15);

@@ -13,6 +13,7 @@ public class JobTests : GameTest
 	{
 		Play.Level("Title");
 		ParticleSystem sun = Named("Sun").GetComponent<ParticleSystem>();
+		Assert.Equal(new Rect(200, 37, 175, 50), Play.GuiRect("Play"));
 		Play.Press("Story");
 		Assert.NotNull(Play.Gui("The Atlas Sector"));
 		Assert.Equal(0, sun.emissionRate);
@@ -277,6 +278,7 @@ public class JobTests : GameTest
 		Assert.True(ship.paused);
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(Camera.main.transform.position.z < -2000);
+		Assert.Equal(150, Play.GuiRect("Quit").width);
 		Play.Press("Mute Muisc");
 		Assert.True(Named("Music Player").audio.mute);
 		Assert.NotNull(Play.Gui("Unmute Muisc"));
@@ -370,6 +372,7 @@ public class JobTests : GameTest
 		Assert.StartsWith("You can monitor", ship.notification.text);
 		Play.Do("key 2", "key 3", "wait 410");
 		Assert.StartsWith("Another enemy!", ship.notification.text);
+		Assert.Equal(150, Play.GuiRect("Quit").width);
 		Play.Do("key space");
 		Assert.StartsWith("When Drones are active", ship.notification.text);
 		Assert.NotNull(GameObject.FindWithTag("Drone"));

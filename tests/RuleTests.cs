@@ -326,4 +326,49 @@ public class PlayRuleTests : GameTest
 		Assert.StartsWith("Notice that in the upper left corner", ship.notification.text);
 		Assert.False(ship.GUIscript.healthRegenBool);
 	}
+
+	[Fact]
+	public void DronesHitWithTheDamageOfTheirLevel()
+	{
+		Play.Level("SystemA");
+		ShipControl ship = Ship();
+		ship.AttachDrone(-1);
+		ship.droneLevel = 1;
+		PirateAI pirate = PirateNearShip(new Vector3(0, 200, 0));
+		pirate.hitPoints = 1000;
+		Play.Do("key space");
+		for (int i = 0; i < 500 && pirate.hitPoints == 1000; i++) Play.Do("wait");
+		Assert.Equal(1000 - 8, pirate.hitPoints);
+		Play.Level("Tutorial");
+		TutorialShipControl tutorialShip = Play.Find<TutorialShipControl>("Ship");
+		tutorialShip.AttachDrone(-1);
+		tutorialShip.droneLevel = 1;
+		tutorialShip.dronesLaunched = true;
+		var tutorialPirate = ((GameObject)Object.Instantiate(tutorialShip.pirateShip, new Vector3(0, 200, 0), Quaternion.identity)).GetComponent<TutorialPirateAI>();
+		Play.Do("wait");
+		tutorialPirate.hitPoints = 1000;
+		for (int i = 0; i < 500 && tutorialPirate.hitPoints == 1000; i++) Play.Do("wait");
+		Assert.Equal(1000 - 8, tutorialPirate.hitPoints);
+	}
+
+	[Fact]
+	public void PiratesDieAtZeroHitPointsIdleOrOutOfRange()
+	{
+		Play.Level("SystemA");
+		PirateAI pirate = PirateNearShip(new Vector3(0, 1000, 0));
+		pirate.hitPoints = 0;
+		Play.Do("wait");
+		Assert.True(pirate == null);
+		Play.Level("Tutorial");
+		TutorialShipControl ship = Play.Find<TutorialShipControl>("Ship");
+		var near = (GameObject)Object.Instantiate(ship.pirateShip, new Vector3(0, 200, 0), Quaternion.identity);
+		var far = (GameObject)Object.Instantiate(ship.pirateShip, new Vector3(0, 1000, 0), Quaternion.identity);
+		Play.Do("wait");
+		near.GetComponent<TutorialPirateAI>().hitPoints = 0;
+		far.GetComponent<TutorialPirateAI>().hitPoints = 0;
+		Play.Do("wait 2");
+		Assert.True(near == null);
+		Assert.True(far == null);
+		Assert.Equal(6, Count("Flouratite"));
+	}
 }
