@@ -202,16 +202,12 @@ public class PirateAI : MonoBehaviour
 		var desiredRotation = Quaternion.FromToRotation(Vector3.up, direction);
 		if (shipScript.paused)
 		{
-			desiredRotation = transform.rotation;
+			// Thrust and lock keep their last state while paused.
+			return;
 		}
 		else
 		{
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, desiredRotation, turnSpeed * 40 * Time.deltaTime);
-		}
-		// Thrust and lock keep their last state while paused.
-		if (shipScript.paused)
-		{
-			return;
 		}
 		// Pirates only thrust while engaged and within 35° of the target. Firing needs the tighter
 		// 10° lock.
