@@ -67,7 +67,7 @@ public class MerchantAI : MonoBehaviour
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
 		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
-		var radians = degrees * 0.0174532924f;
+		var radians = degrees * Mathf.Deg2Rad;
 		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
 	}
 
@@ -78,7 +78,7 @@ public class MerchantAI : MonoBehaviour
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * 57.29578f + 270) % 360;
+		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 		return angle;
 	}
 
@@ -130,7 +130,7 @@ public class MerchantAI : MonoBehaviour
 		overrideCheckTime = 2;
 		var radius = (float)500;
 		var spawnDegrees = (float)Random.Range(0.01f, 360f);
-		var spawnRadians = spawnDegrees * 0.0174532924f;
+		var spawnRadians = spawnDegrees * Mathf.Deg2Rad;
 		// Spawns on a circle of radius 500 around the first planet at a random angle, flattened to
 		// z = 0.
 		transform.position = new Vector3(target.transform.position.x, target.transform.position.y, (float)0) + new Vector3(Mathf.Cos(spawnRadians), Mathf.Sin(spawnRadians), (float)0) * radius;
@@ -261,11 +261,11 @@ public class MerchantAI : MonoBehaviour
 			// only covers 0–180°.
 			if (toMerchant.y >= 0)
 			{
-				indicatorAngle = Mathf.Acos(toMerchant.x) * 57.29578f;
+				indicatorAngle = Mathf.Acos(toMerchant.x) * Mathf.Rad2Deg;
 			}
 			else
 			{
-				indicatorAngle = 180 + Mathf.Acos(-1 * toMerchant.x) * 57.29578f;
+				indicatorAngle = 180 + Mathf.Acos(-1 * toMerchant.x) * Mathf.Rad2Deg;
 			}
 			// Mirrored into the indicator's own X-axis convention and wrapped into 0–360.
 			indicatorAngle = 180 - indicatorAngle;

@@ -40,14 +40,14 @@ public class MissileAI : MonoBehaviour
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
 		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
-		var radians = degrees * 0.0174532924f;
+		var radians = degrees * Mathf.Deg2Rad;
 		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
 	}
 
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * 57.29578f + 270) % 360;
+		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 		return angle;
 	}
 

@@ -135,14 +135,14 @@ public class PirateAI : MonoBehaviour
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
 		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
-		var radians = degrees * 0.0174532924f;
+		var radians = degrees * Mathf.Deg2Rad;
 		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
 	}
 
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * 57.29578f + 270) % 360;
+		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 		return angle;
 	}
 
@@ -296,11 +296,11 @@ public class PirateAI : MonoBehaviour
 			var indicatorAngle = (float)0;
 			if (toPirate.y >= 0)
 			{
-				indicatorAngle = Mathf.Acos(toPirate.x) * 57.29578f;
+				indicatorAngle = Mathf.Acos(toPirate.x) * Mathf.Rad2Deg;
 			}
 			else
 			{
-				indicatorAngle = 180 + Mathf.Acos(-1 * toPirate.x) * 57.29578f;
+				indicatorAngle = 180 + Mathf.Acos(-1 * toPirate.x) * Mathf.Rad2Deg;
 			}
 			indicatorAngle = 180 - indicatorAngle;
 			if (indicatorAngle < 0)
