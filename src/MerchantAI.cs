@@ -66,9 +66,9 @@ public class MerchantAI : MonoBehaviour
 	/// </summary>
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
-		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
+		var degrees = (360 - rot.eulerAngles.z + 90) % 360;
 		var radians = degrees * Mathf.Deg2Rad;
-		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
+		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), 0);
 	}
 
 	/// <summary>
@@ -108,14 +108,14 @@ public class MerchantAI : MonoBehaviour
 			playership.SendMessage("EnemyTarget", gameObject);
 			// Each right click spawns a fresh reticule, and only the newest one is tracked and
 			// cleaned up.
-			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler((float)270, (float)0, (float)0)));
+			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0)));
 		}
 	}
 
 	public virtual void Start()
 	{
 		playership = GameObject.FindWithTag("Ship");
-		shipScript = ((ShipControl)playership.GetComponent(typeof(ShipControl)));
+		shipScript = (ShipControl)playership.GetComponent(typeof(ShipControl));
 		thrust = true;
 		speed = 80000;
 		maxVelocity = 35;
@@ -128,12 +128,12 @@ public class MerchantAI : MonoBehaviour
 		target = planets[0];
 		interrupt = false;
 		overrideCheckTime = 2;
-		var radius = (float)500;
-		var spawnDegrees = (float)Random.Range(0.01f, 360f);
+		var radius = 500f;
+		var spawnDegrees = Random.Range(0.01f, 360f);
 		var spawnRadians = spawnDegrees * Mathf.Deg2Rad;
 		// Spawns on a circle of radius 500 around the first planet at a random angle, flattened to
 		// z = 0.
-		transform.position = new Vector3(target.transform.position.x, target.transform.position.y, (float)0) + new Vector3(Mathf.Cos(spawnRadians), Mathf.Sin(spawnRadians), (float)0) * radius;
+		transform.position = new Vector3(target.transform.position.x, target.transform.position.y, 0) + new Vector3(Mathf.Cos(spawnRadians), Mathf.Sin(spawnRadians), 0) * radius;
 		// The indicator lives on its own object at the player, so it must be destroyed explicitly
 		// on death or when the player is gone.
 		indicator = ((GameObject)UnityEngine.Object.Instantiate(merchantIndicator, playership.transform.position, Quaternion.Euler(0, 90, 270)));
@@ -146,7 +146,7 @@ public class MerchantAI : MonoBehaviour
 		direction = default(Vector3);
 		if (!interrupt)
 		{
-			direction = new Vector3(target.transform.position.x, target.transform.position.y, (float)0) - transform.position;
+			direction = new Vector3(target.transform.position.x, target.transform.position.y, 0) - transform.position;
 		}
 		else
 		{
@@ -206,7 +206,7 @@ public class MerchantAI : MonoBehaviour
 		var targetX = targetPositionX.x;
 		var targetPositionY = target.transform.position;
 		var targetY = targetPositionY.y;
-		direction = new Vector3(targetX, targetY, (float)0) - transform.position;
+		direction = new Vector3(targetX, targetY, 0) - transform.position;
 		ray = new Ray(transform.position, direction);
 		interrupt = false;
 		// Layer mask 1024 is layer 10 only. Each hit bends the direction by 10 units along the hit
@@ -215,12 +215,12 @@ public class MerchantAI : MonoBehaviour
 		{
 			interrupt = true;
 			var previousDirection = direction;
-			var pushFactor = (float)10;
+			var pushFactor = 10f;
 			var normalForX = hit.normal;
 			var normalX = normalForX.x;
 			var normalForY = hit.normal;
 			var normalY = normalForY.y;
-			direction = previousDirection + pushFactor * new Vector3(normalX, normalY, (float)0);
+			direction = previousDirection + pushFactor * new Vector3(normalX, normalY, 0);
 			ray.direction = direction;
 		}
 		if (interrupt)
@@ -236,7 +236,7 @@ public class MerchantAI : MonoBehaviour
 	{
 		if (playership != null && !shipScript.paused)
 		{
-			var flatTarget = new Vector3(target.transform.position.x, target.transform.position.y, (float)0);
+			var flatTarget = new Vector3(target.transform.position.x, target.transform.position.y, 0);
 			// Within 30 units the planet counts as reached, and the path to the next one is
 			// checked at once.
 			if (Vector3.Distance(flatTarget, transform.position) < 30)
@@ -256,7 +256,7 @@ public class MerchantAI : MonoBehaviour
 			indicator.transform.position = playership.transform.position;
 			var toMerchant = transform.position - playership.transform.position;
 			toMerchant.Normalize();
-			var indicatorAngle = (float)0;
+			var indicatorAngle = 0f;
 			// The angle of the merchant around the player, split by the sign of y because Acos
 			// only covers 0–180°.
 			if (toMerchant.y >= 0)
@@ -302,7 +302,7 @@ public class MerchantAI : MonoBehaviour
 				shardCount = Random.Range(18, 25);
 				for (var i = 0; i < shardCount; i++)
 				{
-					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2((float)Random.Range(-10, 11), (float)Random.Range(-10, 11)), transform.rotation);
+					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-10, 11), Random.Range(-10, 11)), transform.rotation);
 				}
 				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
 				if (reticule != null)
@@ -337,7 +337,7 @@ public class MerchantAI : MonoBehaviour
 		}
 		else
 		{
-			exhaustEmitter.emissionRate = (float)0;
+			exhaustEmitter.emissionRate = 0;
 		}
 	}
 }

@@ -39,9 +39,9 @@ public class MissileAI : MonoBehaviour
 
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
-		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
+		var degrees = (360 - rot.eulerAngles.z + 90) % 360;
 		var radians = degrees * Mathf.Deg2Rad;
-		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
+		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), 0);
 	}
 
 	public virtual float VectorToZ(Vector3 vec)
@@ -59,7 +59,7 @@ public class MissileAI : MonoBehaviour
 	public virtual void Start()
 	{
 		playership = GameObject.FindWithTag("Ship");
-		shipScript = ((ShipControl)playership.GetComponent(typeof(ShipControl)));
+		shipScript = (ShipControl)playership.GetComponent(typeof(ShipControl));
 		thrust = false;
 		activated = false;
 		speed = 80000;
@@ -74,7 +74,7 @@ public class MissileAI : MonoBehaviour
 	{
 		// The collider stays off until activation, presumably so the missile doesn't collide on
 		// launch.
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1);
 		activated = true;
 		thrust = true;
 		collider.enabled = true;
@@ -99,9 +99,9 @@ public class MissileAI : MonoBehaviour
 		{
 			if (target == null)
 			{
-				var enemies = (GameObject[])GameObject.FindGameObjectsWithTag("Enemy");
+				var enemies = GameObject.FindGameObjectsWithTag("Enemy");
 				// Enemies and merchants within 400 of the player become candidates.
-				var merchants = (GameObject[])GameObject.FindGameObjectsWithTag("Merchant");
+				var merchants = GameObject.FindGameObjectsWithTag("Merchant");
 				var candidates = new UnityScript.Lang.Array();
 				var index = 0;
 				var enemyList = enemies;
@@ -164,7 +164,7 @@ public class MissileAI : MonoBehaviour
 		}
 		else
 		{
-			exhaustEmitter.emissionRate = (float)0;
+			exhaustEmitter.emissionRate = 0;
 		}
 	}
 

@@ -134,9 +134,9 @@ public class PirateAI : MonoBehaviour
 
 	public virtual Vector3 QuaternionToUnitVector(Quaternion rot)
 	{
-		var degrees = (float)(360 - rot.eulerAngles.z + 90) % 360;
+		var degrees = (360 - rot.eulerAngles.z + 90) % 360;
 		var radians = degrees * Mathf.Deg2Rad;
-		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), (float)0);
+		return new Vector3(-1 * Mathf.Cos(radians), Mathf.Sin(radians), 0);
 	}
 
 	public virtual float VectorToZ(Vector3 vec)
@@ -168,7 +168,7 @@ public class PirateAI : MonoBehaviour
 	{
 		// A random 1.1–2.5 s delay staggers the responders. An infinite maxDist then stops them
 		// from ever disengaging by distance.
-		yield return new WaitForSeconds((float)Random.Range(1.1f, 2.5f));
+		yield return new WaitForSeconds(Random.Range(1.1f, 2.5f));
 		interested = true;
 		maxDist = float.PositiveInfinity;
 		target = playership;
@@ -177,7 +177,7 @@ public class PirateAI : MonoBehaviour
 	public virtual void Start()
 	{
 		playership = GameObject.FindWithTag("Ship");
-		shipScript = ((ShipControl)playership.GetComponent(typeof(ShipControl)));
+		shipScript = (ShipControl)playership.GetComponent(typeof(ShipControl));
 		interested = false;
 		thrust = false;
 		targetLock = false;
@@ -234,7 +234,7 @@ public class PirateAI : MonoBehaviour
 		if (Input.GetMouseButtonDown(1))
 		{
 			playership.SendMessage("EnemyTarget", gameObject);
-			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler((float)270, (float)0, (float)0)));
+			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0)));
 		}
 	}
 
@@ -284,7 +284,7 @@ public class PirateAI : MonoBehaviour
 			}
 			if (reloadTimer > 0)
 			{
-				reloadTimer -= (float)Time.deltaTime;
+				reloadTimer -= Time.deltaTime;
 				if (reloadTimer < 0)
 				{
 					reloadTimer = 0;
@@ -293,7 +293,7 @@ public class PirateAI : MonoBehaviour
 			indicator.transform.position = playership.transform.position;
 			var toPirate = transform.position - playership.transform.position;
 			toPirate.Normalize();
-			var indicatorAngle = (float)0;
+			var indicatorAngle = 0f;
 			if (toPirate.y >= 0)
 			{
 				indicatorAngle = Mathf.Acos(toPirate.x) * Mathf.Rad2Deg;
@@ -337,7 +337,7 @@ public class PirateAI : MonoBehaviour
 			{
 				for (shard = 0; shard < shardCount; shard++)
 				{
-					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2((float)Random.Range(-5, 6), (float)Random.Range(-5, 6)), transform.rotation);
+					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-5, 6), Random.Range(-5, 6)), transform.rotation);
 				}
 				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
 				if (reticule != null)
@@ -371,8 +371,8 @@ public class PirateAI : MonoBehaviour
 			{
 				laser.SetPosition(0, transform.position);
 				laser.SetPosition(1, target.transform.position);
-				((Renderer)laser).enabled = true;
-				laserTime -= (float)Time.deltaTime;
+				laser.enabled = true;
+				laserTime -= Time.deltaTime;
 				if (laserTime <= 0)
 				{
 					target.SendMessage("ApplyDamage", weaponDamage);
@@ -386,12 +386,12 @@ public class PirateAI : MonoBehaviour
 			}
 			else
 			{
-				((Renderer)laser).enabled = false;
+				laser.enabled = false;
 			}
 		}
 		else
 		{
-			((Renderer)laser).enabled = false;
+			laser.enabled = false;
 			thrust = false;
 			if (reticule != null)
 			{
@@ -412,7 +412,7 @@ public class PirateAI : MonoBehaviour
 		}
 		else
 		{
-			exhaustEmitter.emissionRate = (float)0;
+			exhaustEmitter.emissionRate = 0;
 		}
 	}
 
@@ -438,7 +438,7 @@ public class PirateAI : MonoBehaviour
 		var renderers = GetComponentsInChildren(typeof(Renderer));
 		var index = 0;
 		var rendererList = renderers;
-		var rendererCount = ((System.Array)rendererList).Length;
+		var rendererCount = rendererList.Length;
 		for (; index < rendererCount; index++)
 		{
 			// Reading .materials creates a per-object copy of each material slot, so each one is

@@ -893,7 +893,7 @@ public class shipGUI : MonoBehaviour
         // because timeScale stays set across scene loads.
         if (control.WIN)
         {
-            Time.timeScale = (float)(0);
+            Time.timeScale = 0;
             int w = 140, h = 40;
             if (GUI.Button(new Rect(0.5f * (Screen.width - w), 0.5f * (Screen.height - h), w, h), "YOU WIN!"))
             {
