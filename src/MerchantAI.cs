@@ -97,7 +97,7 @@ public class MerchantAI : MonoBehaviour
 	{
 		if (reticule != null)
 		{
-			UnityEngine.Object.Destroy(reticule);
+			Destroy(reticule);
 		}
 	}
 
@@ -108,7 +108,7 @@ public class MerchantAI : MonoBehaviour
 			playership.SendMessage("EnemyTarget", gameObject);
 			// Each right click spawns a fresh reticule, and only the newest one is tracked and
 			// cleaned up.
-			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0)));
+			reticule = (GameObject)Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0));
 		}
 	}
 
@@ -136,7 +136,7 @@ public class MerchantAI : MonoBehaviour
 		transform.position = new Vector3(target.transform.position.x, target.transform.position.y, 0) + new Vector3(Mathf.Cos(spawnRadians), Mathf.Sin(spawnRadians), 0) * radius;
 		// The indicator lives on its own object at the player, so it must be destroyed explicitly
 		// on death or when the player is gone.
-		indicator = ((GameObject)UnityEngine.Object.Instantiate(merchantIndicator, playership.transform.position, Quaternion.Euler(0, 90, 270)));
+		indicator = (GameObject)Instantiate(merchantIndicator, playership.transform.position, Quaternion.Euler(0, 90, 270));
 		indicator.renderer.enabled = false;
 	}
 
@@ -302,26 +302,26 @@ public class MerchantAI : MonoBehaviour
 				shardCount = Random.Range(18, 25);
 				for (var i = 0; i < shardCount; i++)
 				{
-					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-10, 11), Random.Range(-10, 11)), transform.rotation);
+					Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-10, 11), Random.Range(-10, 11)), transform.rotation);
 				}
-				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+				Instantiate(deathExplosion, transform.position, transform.rotation);
 				if (reticule != null)
 				{
-					UnityEngine.Object.Destroy(reticule);
+					Destroy(reticule);
 				}
-				UnityEngine.Object.Destroy(indicator);
+				Destroy(indicator);
 				playership.SendMessage("DeadEnemy", gameObject);
 				Camera.main.audio.PlayOneShot(explodeBig);
-				UnityEngine.Object.Destroy(gameObject);
+				Destroy(gameObject);
 			}
 		}
 		else if (playership == null)
 		{
 			if (reticule != null)
 			{
-				UnityEngine.Object.Destroy(reticule);
+				Destroy(reticule);
 			}
-			UnityEngine.Object.Destroy(indicator);
+			Destroy(indicator);
 		}
 	}
 

@@ -67,7 +67,7 @@ public class MissileAI : MonoBehaviour
 		maxVelocity = 80;
 		turnSpeed = 8;
 		damage = 14;
-		StartCoroutine_Auto(DelayedActivate());
+		StartCoroutine(DelayedActivate());
 	}
 
 	public virtual IEnumerator DelayedActivate()
@@ -123,8 +123,8 @@ public class MissileAI : MonoBehaviour
 				// With no candidate in range the missile self-destructs instead of flying blind.
 				if (candidates.length == 0)
 				{
-					UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
-					UnityEngine.Object.Destroy(gameObject);
+					Instantiate(deathExplosion, transform.position, transform.rotation);
+					Destroy(gameObject);
 					return;
 				}
 				else
@@ -142,14 +142,14 @@ public class MissileAI : MonoBehaviour
 			{
 				// Reached when a locked target was destroyed this frame; the missile does not
 				// retarget.
-				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
-				UnityEngine.Object.Destroy(gameObject);
+				Instantiate(deathExplosion, transform.position, transform.rotation);
+				Destroy(gameObject);
 			}
 		}
 		else if (playership == null)
 		{
-			UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
-			UnityEngine.Object.Destroy(gameObject);
+			Instantiate(deathExplosion, transform.position, transform.rotation);
+			Destroy(gameObject);
 		}
 	}
 
@@ -176,8 +176,8 @@ public class MissileAI : MonoBehaviour
 		{
 			// The float damage is truncated to an int for ApplyDamage.
 			other.SendMessage("ApplyDamage", (int)damage);
-			UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
-			UnityEngine.Object.Destroy(gameObject);
+			Instantiate(deathExplosion, transform.position, transform.rotation);
+			Destroy(gameObject);
 		}
 	}
 }

@@ -160,7 +160,7 @@ public class PirateAI : MonoBehaviour
 	{
 		if (reticule != null)
 		{
-			UnityEngine.Object.Destroy(reticule);
+			Destroy(reticule);
 		}
 	}
 
@@ -192,7 +192,7 @@ public class PirateAI : MonoBehaviour
 		distance = 0;
 		targetDistance = 0;
 		pirateLevel = 1;
-		indicator = ((GameObject)UnityEngine.Object.Instantiate(enemyIndicator, playership.transform.position, Quaternion.Euler(0, 90, 270)));
+		indicator = (GameObject)Instantiate(enemyIndicator, playership.transform.position, Quaternion.Euler(0, 90, 270));
 		indicator.renderer.enabled = false;
 	}
 
@@ -234,7 +234,7 @@ public class PirateAI : MonoBehaviour
 		if (Input.GetMouseButtonDown(1))
 		{
 			playership.SendMessage("EnemyTarget", gameObject);
-			reticule = ((GameObject)UnityEngine.Object.Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0)));
+			reticule = (GameObject)Instantiate(targetReticule, transform.position, Quaternion.Euler(270, 0, 0));
 		}
 	}
 
@@ -337,16 +337,16 @@ public class PirateAI : MonoBehaviour
 			{
 				for (shard = 0; shard < shardCount; shard++)
 				{
-					UnityEngine.Object.Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-5, 6), Random.Range(-5, 6)), transform.rotation);
+					Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-5, 6), Random.Range(-5, 6)), transform.rotation);
 				}
-				UnityEngine.Object.Instantiate(deathExplosion, transform.position, transform.rotation);
+				Instantiate(deathExplosion, transform.position, transform.rotation);
 				if (reticule != null)
 				{
-					UnityEngine.Object.Destroy(reticule);
+					Destroy(reticule);
 				}
-				UnityEngine.Object.Destroy(indicator);
+				Destroy(indicator);
 				playership.SendMessage("DeadEnemy", gameObject);
-				UnityEngine.Object.Destroy(gameObject);
+				Destroy(gameObject);
 			}
 			else if (targetDistance < 70.0f)
 			{
@@ -395,9 +395,9 @@ public class PirateAI : MonoBehaviour
 			thrust = false;
 			if (reticule != null)
 			{
-				UnityEngine.Object.Destroy(reticule);
+				Destroy(reticule);
 			}
-			UnityEngine.Object.Destroy(indicator);
+			Destroy(indicator);
 		}
 	}
 
@@ -422,14 +422,14 @@ public class PirateAI : MonoBehaviour
 		{
 			if (reticule != null)
 			{
-				UnityEngine.Object.Destroy(reticule);
+				Destroy(reticule);
 			}
-			UnityEngine.Object.Destroy(indicator);
+			Destroy(indicator);
 			if (playership != null)
 			{
 				playership.SendMessage("DeadEnemy", gameObject);
 			}
-			UnityEngine.Object.Destroy(gameObject);
+			Destroy(gameObject);
 		}
 	}
 
@@ -445,7 +445,7 @@ public class PirateAI : MonoBehaviour
 			// destroyed with the pirate.
 			foreach (var material in ((Renderer)renderers[index]).renderer.materials)
 			{
-				UnityEngine.Object.DestroyImmediate(material);
+				DestroyImmediate(material);
 			}
 		}
 	}
