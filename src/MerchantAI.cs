@@ -78,8 +78,7 @@ public class MerchantAI : MonoBehaviour
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
-		return angle;
+		return (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 	}
 
 	public virtual void ApplyDamage(int damage)
@@ -143,7 +142,6 @@ public class MerchantAI : MonoBehaviour
 	public virtual void TurnTowardTarget()
 	{
 		Vector3 direction;
-		direction = default(Vector3);
 		if (!interrupt)
 		{
 			direction = new Vector3(target.transform.position.x, target.transform.position.y, 0) - transform.position;
@@ -196,31 +194,17 @@ public class MerchantAI : MonoBehaviour
 
 	public virtual void SunCheck()
 	{
-		Vector3 direction;
-		direction = default(Vector3);
-		Ray ray;
-		ray = default(Ray);
 		RaycastHit hit;
-		hit = default(RaycastHit);
-		var targetPositionX = target.transform.position;
-		var targetX = targetPositionX.x;
-		var targetPositionY = target.transform.position;
-		var targetY = targetPositionY.y;
-		direction = new Vector3(targetX, targetY, 0) - transform.position;
-		ray = new Ray(transform.position, direction);
+		var direction = new Vector3(target.transform.position.x, target.transform.position.y, 0) - transform.position;
+		var ray = new Ray(transform.position, direction);
 		interrupt = false;
 		// Layer mask 1024 is layer 10 only. Each hit bends the direction by 10 units along the hit
 		// normal and casts again until the path, as far as the direction reaches, is clear.
 		while (Physics.Raycast(ray, out hit, direction.magnitude, 1024))
 		{
 			interrupt = true;
-			var previousDirection = direction;
 			var pushFactor = 10f;
-			var normalForX = hit.normal;
-			var normalX = normalForX.x;
-			var normalForY = hit.normal;
-			var normalY = normalForY.y;
-			direction = previousDirection + pushFactor * new Vector3(normalX, normalY, 0);
+			direction += pushFactor * new Vector3(hit.normal.x, hit.normal.y, 0);
 			ray.direction = direction;
 		}
 		if (interrupt)
@@ -276,13 +260,11 @@ public class MerchantAI : MonoBehaviour
 			indicator.transform.rotation = Quaternion.Euler(indicatorAngle, 90, 270);
 			if (!GetComponent<Renderer>().isVisible)
 			{
-				float alpha;
-				Color indicatorColor;
 				indicator.renderer.enabled = true;
 				// Alpha fades with distance: at 500 units 0.2 + 0.8/4 = 0.4; at 100 units it goes
 				// above 1.
-				alpha = 0.2f + 0.8f / (0.008f * Vector3.Distance(transform.position, playership.transform.position));
-				indicatorColor = indicator.renderer.material.color;
+				var alpha = 0.2f + 0.8f / (0.008f * Vector3.Distance(transform.position, playership.transform.position));
+				var indicatorColor = indicator.renderer.material.color;
 				indicatorColor.a = alpha;
 				indicator.renderer.material.color = indicatorColor;
 			}
@@ -296,10 +278,9 @@ public class MerchantAI : MonoBehaviour
 			}
 			if (hitPoints <= 0)
 			{
-				int shardCount;
 				// Random.Range with ints excludes the max, so 18–24 ore pieces drop, each offset
 				// by −10..10 on x and y.
-				shardCount = Random.Range(18, 25);
+				var shardCount = Random.Range(18, 25);
 				for (var i = 0; i < shardCount; i++)
 				{
 					Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-10, 11), Random.Range(-10, 11)), transform.rotation);

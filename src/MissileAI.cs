@@ -47,8 +47,7 @@ public class MissileAI : MonoBehaviour
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
-		return angle;
+		return (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 	}
 
 	public virtual void TargetAcquire(GameObject enemy)
@@ -104,9 +103,7 @@ public class MissileAI : MonoBehaviour
 				var merchants = GameObject.FindGameObjectsWithTag("Merchant");
 				var candidates = new UnityScript.Lang.Array();
 				var index = 0;
-				var enemyList = enemies;
-				var enemyCount = enemyList.Length;
-				for (; index < enemyCount; index++)
+				for (; index < enemies.Length; index++)
 				{
 					if (Vector3.Distance(playership.transform.position, enemies[index].transform.position) < 400)
 					{
@@ -170,8 +167,7 @@ public class MissileAI : MonoBehaviour
 
 	public virtual void OnCollisionEnter(Collision collision)
 	{
-		GameObject other;
-		other = collision.gameObject;
+		var other = collision.gameObject;
 		if (other.tag == "Enemy" || other.tag == "Merchant")
 		{
 			// The float damage is truncated to an int for ApplyDamage.

@@ -94,22 +94,11 @@ public class PirateAI : MonoBehaviour
 		if (levelHasChanged)
 		{
 			var found = false;
-			Component[] renderers;
-			renderers = null;
-			renderers = GetComponentsInChildren(typeof(Renderer));
-			Material[] newMaterials;
-			int materialIndex;
-			Material[] rendererMaterials;
-			int materialCount;
-			var rendererIndex = 0;
-			var rendererList = renderers;
-			var rendererCount = rendererList.Length;
-			for (; rendererIndex < rendererCount; rendererIndex++)
+			var renderers = GetComponentsInChildren(typeof(Renderer));
+			for (var rendererIndex = 0; rendererIndex < renderers.Length; rendererIndex++)
 			{
-				materialIndex = 0;
-				rendererMaterials = ((Renderer)renderers[rendererIndex]).materials;
-				materialCount = rendererMaterials.Length;
-				for (; materialIndex < materialCount; materialIndex++)
+				var rendererMaterials = ((Renderer)renderers[rendererIndex]).materials;
+				for (var materialIndex = 0; materialIndex < rendererMaterials.Length; materialIndex++)
 				{
 					// Only renderers with a material whose name contains "High" get recoloured,
 					// and slot 1 is replaced. Such a renderer needs at least two materials.
@@ -122,7 +111,7 @@ public class PirateAI : MonoBehaviour
 				// Levels past the end of levelMaterials keep their current material.
 				if (found && pirateLevel < levelMaterials.Length)
 				{
-					newMaterials = ((Renderer)renderers[rendererIndex]).materials;
+					var newMaterials = ((Renderer)renderers[rendererIndex]).materials;
 					newMaterials[1] = levelMaterials[pirateLevel];
 					((Renderer)renderers[rendererIndex]).materials = newMaterials;
 				}
@@ -142,8 +131,7 @@ public class PirateAI : MonoBehaviour
 	public virtual float VectorToZ(Vector3 vec)
 	{
 		var direction = vec.normalized;
-		var angle = (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
-		return angle;
+		return (Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 270) % 360;
 	}
 
 	public virtual void ApplyDamage(int damage)
@@ -257,8 +245,6 @@ public class PirateAI : MonoBehaviour
 
 	public virtual void Update()
 	{
-		var indicatorColor = default(Color);
-		var shard = default(int);
 		var shardCount = 3;
 		if (playership != null)
 		{
@@ -310,10 +296,9 @@ public class PirateAI : MonoBehaviour
 			indicator.transform.rotation = Quaternion.Euler(indicatorAngle, 90, 270);
 			if (!GetComponent<Renderer>().isVisible && interested)
 			{
-				float alpha;
 				indicator.renderer.enabled = true;
-				alpha = 0.2f + 0.8f / (0.008f * Vector3.Distance(transform.position, playership.transform.position));
-				indicatorColor = indicator.renderer.material.color;
+				var alpha = 0.2f + 0.8f / (0.008f * Vector3.Distance(transform.position, playership.transform.position));
+				var indicatorColor = indicator.renderer.material.color;
 				indicatorColor.a = alpha;
 				indicator.renderer.material.color = indicatorColor;
 			}
@@ -335,7 +320,7 @@ public class PirateAI : MonoBehaviour
 			}
 			else if (hitPoints <= 0)
 			{
-				for (shard = 0; shard < shardCount; shard++)
+				for (var shard = 0; shard < shardCount; shard++)
 				{
 					Instantiate(Flouratite, transform.position + (Vector3)new Vector2(Random.Range(-5, 6), Random.Range(-5, 6)), transform.rotation);
 				}
@@ -436,10 +421,7 @@ public class PirateAI : MonoBehaviour
 	public virtual void OnDestroy()
 	{
 		var renderers = GetComponentsInChildren(typeof(Renderer));
-		var index = 0;
-		var rendererList = renderers;
-		var rendererCount = rendererList.Length;
-		for (; index < rendererCount; index++)
+		for (var index = 0; index < renderers.Length; index++)
 		{
 			// Reading .materials creates a per-object copy of each material slot, so each one is
 			// destroyed with the pirate.
