@@ -46,8 +46,7 @@ public class DroneAI : MonoBehaviour {
         }
 
         bool switched = false;
-        Component[] renderers = null;
-        renderers = GetComponentsInChildren(typeof(Renderer));
+        Component[] renderers = GetComponentsInChildren(typeof(Renderer));
 
         foreach(Renderer r in renderers) {
             // Reading r.materials creates per-renderer instances, which OnDestroy cleans up.
@@ -294,8 +293,7 @@ public class DroneAI : MonoBehaviour {
     /// Frees the per-renderer material instances created by reading materials.
     /// </summary>
     public virtual void OnDestroy() { //destroy all materials
-        Component[] renderers = null;
-        renderers = GetComponentsInChildren(typeof(Renderer));
+        Component[] renderers = GetComponentsInChildren(typeof(Renderer));
 
         foreach(Renderer r in renderers) {
             foreach(Material m in r.renderer.materials) DestroyImmediate(m);

@@ -150,11 +150,10 @@ public class TutorialShipControl : MonoBehaviour{
 		paused = false;
 		dronesLaunched = false;
 		Time.timeScale = 1.0f;
-		var setOp = 0;
 		Color setColor = notification.material.color;
 		// The notification starts fully transparent. NotifyFade makes it visible, and Update fades
 		// it back out.
-		setColor.a = setOp;
+		setColor.a = 0;
 		notification.material.color = setColor;
 		style = new GUIStyle();
 		style.fontSize = 16;
@@ -223,10 +222,9 @@ public class TutorialShipControl : MonoBehaviour{
 		var turnAngle = halfTurn;
 		if (paused) turnAngle = transform.rotation;
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, turnAngle, turnSpeed * scale * 40 * Time.deltaTime);
-		var rotThresh = 1;
 		// This compares Euler triples. It is true once every component is within 1 degree, and at
 		// that point the turn advances to its next stage.
-		if ((transform.rotation.eulerAngles-halfTurn.eulerAngles).magnitude < rotThresh){
+		if ((transform.rotation.eulerAngles-halfTurn.eulerAngles).magnitude < 1){
 			// When the first half of a two-stage turn is reached, the new velocity is applied,
 			// thrust starts, and the ship aims for the final heading.
 			if (halfTurn != fullTurn){
@@ -295,9 +293,8 @@ public class TutorialShipControl : MonoBehaviour{
 	}
 	public virtual IEnumerator NotifyFade(string message){
 		notification.text = message;
-		var setOp = 1;
 		Color setColor = notification.material.color;
-		setColor.a = setOp;
+		setColor.a = 1;
 		notification.material.color = setColor;
 		notifyFade = false;
 		
@@ -312,11 +309,8 @@ public class TutorialShipControl : MonoBehaviour{
 		GameObject[] objects = GameObject.FindGameObjectsWithTag(tag);
 		// This is an early exit when no object carries the tag, so no messages are sent.
 		if (objects.Length == 0) return;
-		GameObject obj = null;
-		var targets = objects;
-		for (var i = 0; i < targets.Length; i++){
-			obj = targets[i];
-			obj.SendMessage(fxn, arg);
+		for (var i = 0; i < objects.Length; i++){
+			objects[i].SendMessage(fxn, arg);
 		}
 	}
 	public virtual void PerformUpgrade(){
@@ -518,7 +512,6 @@ public class TutorialShipControl : MonoBehaviour{
 			if (stopped == moved) stopped = false;
 			var fV = QuaternionToUnitVector(transform.rotation);
 			float scale;
-			scale = 0;
 			// During a two-stage turn, force grows as the ship moves away from the midpoint toward
 			// the final heading. A zero normMidAngle would divide by zero, so it uses full force.
 			if (normMidAngle == 0 || !turning) scale = 1;
@@ -563,13 +556,13 @@ public class TutorialShipControl : MonoBehaviour{
 		}
 	}
 	public virtual void TutorialEnemySpawn(){
-		var p = Instantiate(pirateShip, transform.position + new Vector3(100, 0, 0), Quaternion.identity);
+		Instantiate(pirateShip, transform.position + new Vector3(100, 0, 0), Quaternion.identity);
 	}
 	public virtual void TutorialEnemySpawn2(){
-		var p = Instantiate(pirateShip, transform.position + new Vector3(-100, 0, 0), Quaternion.identity);
+		Instantiate(pirateShip, transform.position + new Vector3(-100, 0, 0), Quaternion.identity);
 	}
 	public virtual void TutorialTransportSpawn(){
-		var v = Instantiate(transportShip, transform.position + new Vector3(100, 0, 0), Quaternion.identity);
+		Instantiate(transportShip, transform.position + new Vector3(100, 0, 0), Quaternion.identity);
 	}
 	public virtual IEnumerator FiveSeconds(){
 		yield return new WaitForSeconds (5);
