@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 using Random = UnityEngine.Random;
 
 /// <summary>

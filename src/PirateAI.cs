@@ -1,9 +1,6 @@
-using Boo.Lang.Runtime;
-using Boo.Lang.Runtime.DynamicDispatching;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's script runtimes: UnityScript's Array, and one type in each Boo namespace
-// that the scripts name (no package serves Boo.Lang).
+// Stand-in for the Unity engine's script runtime: UnityScript's Array.
 using System;
 using System.Collections.Generic;
 
@@ -17,14 +16,4 @@ namespace UnityScript.Lang
 			return result;
 		}
 	}
-}
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices { }
-}
-
-namespace Boo.Lang.Runtime.DynamicDispatching
-{
-	public delegate object Dispatcher(object target, object[] args);
 }
