@@ -869,7 +869,6 @@ public class shipGUI : MonoBehaviour
             GUI.Label(new Rect(posDrone1.x + scrX(20), posDrone1.y - scrY(25), scrX(50), scrY(20)), "<b>D</b>rone 1", style);
             GUI.Label(new Rect(posDrone1.x + (sizeHealth.x - scrX(80)), posDrone1.y - scrY(25), scrX(50), scrY(20)), colorizePercentage(control.drone1HP, control.droneMaxHP), style);
         }
-        ;
         if (control.drone2Docked)
         {
             GUI.BeginGroup(new Rect(posDrone2.x, posDrone2.y - scrY(30), sizeHealth.x, sizeHealth.y));
@@ -881,7 +880,6 @@ public class shipGUI : MonoBehaviour
             GUI.Label(new Rect(posDrone2.x + scrX(20), posDrone2.y - scrY(25), scrX(50), scrY(20)), "<b>D</b>rone 2", style);
             GUI.Label(new Rect(posDrone2.x + (sizeHealth.x - scrX(80)), posDrone2.y - scrY(25), scrX(50), scrY(20)), colorizePercentage(control.drone2HP, control.droneMaxHP), style);
         }
-        ;
         GUI.Label(new Rect(posDrone2.x + scrX(20), posDrone2.y - scrY(100), scrX(40), scrY(20)), "<b>M</b>issiles", style);
         GUI.Label(new Rect(posDrone2.x + (sizeHealth.x - scrX(80)), posDrone2.y - scrY(100), scrX(40), scrY(20)), colorizePercentage(control.missileCount, control.missileMax), style);
 
