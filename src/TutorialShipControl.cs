@@ -219,9 +219,9 @@ public class TutorialShipControl : MonoBehaviour{
 	public virtual void DoTurn(){
 		// Turn rate falls linearly with speed, from 1.0 at a standstill to 0.75 at maxVelocity.
 		var scale = 0.75f + 0.25f*(maxVelocity-rigidbody.velocity.magnitude)/maxVelocity;
-		var turnAngle = halfTurn;
-		if (paused) turnAngle = transform.rotation;
-		transform.rotation = Quaternion.RotateTowards(transform.rotation, turnAngle, turnSpeed * scale * 40 * Time.deltaTime);
+		var turnTo = halfTurn;
+		if (paused) turnTo = transform.rotation;
+		transform.rotation = Quaternion.RotateTowards(transform.rotation, turnTo, turnSpeed * scale * 40 * Time.deltaTime);
 		// This compares Euler triples. It is true once every component is within 1 degree, and at
 		// that point the turn advances to its next stage.
 		if ((transform.rotation.eulerAngles-halfTurn.eulerAngles).magnitude < 1){
@@ -403,19 +403,19 @@ public class TutorialShipControl : MonoBehaviour{
 			//Apply scaling factor to turn rate in sequences below: faster ships turn slower for realism
 			var scale = 0.75f + 0.25f*(maxVelocity-rigidbody.velocity.magnitude)/maxVelocity;
 			//The following block allows turning in the directions of A and D
-			var turnAmount = new Quaternion();
+			Quaternion turnTo;
 			if (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow)){
 				turning = false;
-				turnAmount = Quaternion.FromToRotation(Vector3.up, RelativePos(-1, 0));
+				turnTo = Quaternion.FromToRotation(Vector3.up, RelativePos(-1, 0));
 				// RelativePos(-1, 0) points 90 degrees to the side, so the ship rotates toward it
 				// by at most the scaled rate each frame.
-				transform.rotation = Quaternion.RotateTowards(transform.rotation, turnAmount, turnSpeed * scale * Time.deltaTime * 40);
+				transform.rotation = Quaternion.RotateTowards(transform.rotation, turnTo, turnSpeed * scale * Time.deltaTime * 40);
 			}
 			else if (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow)){
 				turning = false;
-				turnAmount = Quaternion.FromToRotation(Vector3.up, RelativePos(1, 0));
-				if (paused) turnAmount = transform.rotation;
-				transform.rotation = Quaternion.RotateTowards(transform.rotation, turnAmount, turnSpeed * scale * Time.deltaTime * 40);
+				turnTo = Quaternion.FromToRotation(Vector3.up, RelativePos(1, 0));
+				if (paused) turnTo = transform.rotation;
+				transform.rotation = Quaternion.RotateTowards(transform.rotation, turnTo, turnSpeed * scale * Time.deltaTime * 40);
 			}
 			//The following block thrusts forward with W and slows down with S
 			if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow)){
