@@ -116,7 +116,7 @@ public class TutorialShipGUI : MonoBehaviour
 
 	public int fighterBuildTypeSelection;
 
-	public string[] fighterList = new string[1] { "Laser" };
+	public string[] fighterList = { "Laser" };
 
 	private int defWidth = 1600;
 
@@ -1018,7 +1018,7 @@ public class TutorialShipGUI : MonoBehaviour
 		GUI.Label(new Rect(posDrone2.x + (sizeHealth.x - scrX(80f)), posDrone2.y - scrY(100f), scrX(40f), scrY(20f)), colorizePercentage(control.missileCount, control.missileMax), style);
 
 		// This string is rebuilt every GUI pass, so it always shows the current money.
-		floratiteText = "<b>F</b>loratite\t<color=green>" + control.money.ToString() + "</color>";
+		floratiteText = "<b>F</b>loratite\t<color=green>" + control.money + "</color>";
 		GUI.Label(new Rect(posGunAmmo.x + scrX(20f), posGunAmmo.y - scrY(30f), sizeGunAmmo.x + scrX(100f), sizeGunAmmo.y + scrY(200f)), floratiteText, style);
 	}
 
